@@ -1,0 +1,28 @@
+/* Stand-in serial line helper (LD_PRELOAD), not part of the program: a socat pty has no modem
+   lines, so Mono's SerialPort.Open (TIOCMGET/TIOCMSET) fails with ENOTTY; this makes those ioctls succeed. */
+#define _GNU_SOURCE
+#include <dlfcn.h>
+#include <errno.h>
+#include <stdarg.h>
+#include <sys/ioctl.h>
+
+int ioctl(int fd, unsigned long request, ...)
+{
+	static int (*real)(int, unsigned long, void *);
+	va_list ap;
+	void *arg;
+	int r;
+	va_start(ap, request);
+	arg = va_arg(ap, void *);
+	va_end(ap);
+	if (!real)
+		real = (int (*)(int, unsigned long, void *))dlsym(RTLD_NEXT, "ioctl");
+	r = real(fd, request, arg);
+	if (r == -1 && errno == ENOTTY && (request == TIOCMGET || request == TIOCMSET || request == TIOCMBIS || request == TIOCMBIC))
+	{
+		if (request == TIOCMGET && arg)
+			*(int *)arg = 0;
+		return 0;
+	}
+	return r;
+}
