@@ -613,8 +613,8 @@ namespace ModbusMasterToolCE
 						comPort.Parity = System.IO.Ports.Parity.Odd;
 					else
 						comPort.Parity = System.IO.Ports.Parity.Even;
-					if(stopBit == 0)
-						comPort.StopBits = System.IO.Ports.StopBits.None;
+					if(stopBit == 2)
+						comPort.StopBits = System.IO.Ports.StopBits.Two;
 					else
 						comPort.StopBits = System.IO.Ports.StopBits.One;
 					comPort.Open();
@@ -731,6 +731,8 @@ namespace ModbusMasterToolCE
 
 					scanValueThreadStart = new ThreadStart(scanForValueProcSafe);
 					scanValueThread = new Thread(scanValueThreadStart);
+					// A background thread, so closing the main window ends the program while scanning.
+					scanValueThread.IsBackground = true;
 					scanValueThread.Start();
 
 					menuConnect.Enabled = false;
@@ -791,6 +793,7 @@ namespace ModbusMasterToolCE
 								// status text and is reset once connected.
 								this.retry_count++;
 								this.statusBarConnect.Text = this.catchErrorMsg + " [Reconnecting "+ this.retry_count + " ...]";
+								this.masterTCPClient.Close();
 								this.masterTCPClient = new TcpClient();
 								TcpConStart = new ThreadStart(TCPConnect);
 								TcpCon = new Thread(TcpConStart);
@@ -876,8 +879,12 @@ namespace ModbusMasterToolCE
 					}
 				}
 			}
-			catch(Exception)
+			catch(Exception e)
 			{
+				// On the scan thread only Invoke itself fails here: the window is gone or the thread
+				// is being stopped. A pass's own errors are caught on the UI thread and shown.
+				if (!this.InvokeRequired)
+					this.statusBarConnect.Text = e.Message;
 			}
 		}
 
@@ -933,7 +940,7 @@ namespace ModbusMasterToolCE
 						
 			strSetting = appConfig.GetSetting("Timeout");
 			if(strSetting != "")
-				this.timeout =Convert.ToInt16(strSetting); //multiple
+				this.timeout =Convert.ToInt32(strSetting); //multiple
 			
 			strSetting = appConfig.GetSetting("IP");
 			if(strSetting != "")
@@ -941,15 +948,15 @@ namespace ModbusMasterToolCE
 
 			strSetting = appConfig.GetSetting("Port");
 			if(strSetting != "")
-				this.mtcpPort =Convert.ToInt16(strSetting); //502
+				this.mtcpPort =Convert.ToInt32(strSetting); //502
 
 			strSetting = appConfig.GetSetting("Interval");
 			if(strSetting != "")
-				this.scanInterval =Convert.ToInt16(strSetting);
+				this.scanInterval =Convert.ToInt32(strSetting);
 
 			strSetting = appConfig.GetSetting("Delay");
 			if(strSetting != "")
-				this.delay =Convert.ToInt16(strSetting);
+				this.delay =Convert.ToInt32(strSetting);
 			
 			currentFileWork = appConfig.GetSetting("CurrentFileWork");				
 

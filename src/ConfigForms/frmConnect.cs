@@ -77,10 +77,11 @@ namespace ConfigForms
 			cmbParity.Items.AddRange(new object[] { "None", "Odd", "Even" });
 			cmbMode.Items.AddRange(new object[] { "RTU", "ASCII" });
 			cmbBaud.DropDownStyle = cmbDataBit.DropDownStyle = cmbParity.DropDownStyle = cmbMode.DropDownStyle = ComboBoxStyle.DropDownList;
+			numStopBit.Minimum = 1;
 			numStopBit.Maximum = 2;
 			numPort.Minimum = 1;
-			// frmMain reads these back from its config file with Convert.ToInt16, so keep them within Int16.
-			numPort.Maximum = numInterval.Maximum = numTimeout.Maximum = numDelay.Maximum = short.MaxValue;
+			numPort.Maximum = ushort.MaxValue;
+			numInterval.Maximum = numTimeout.Maximum = numDelay.Maximum = int.MaxValue;
 			numTimeout.ValueChanged += (s, e) => { if(Visible && timeout_TxtChangedEvent != null) timeout_TxtChangedEvent(this, e); };
 			numDelay.ValueChanged += (s, e) => { if(Visible && delay_TxtChangedEvent != null) delay_TxtChangedEvent(this, e); };
 			string[] names = { "Interface", "Baud rate", "Data bits", "Parity", "Stop bits", "Mode", "IP address", "TCP port", "Scan interval (ms)", "Timeout (ms)", "Delay between polls (ms)" };

@@ -1,5 +1,7 @@
 using System.Collections.Generic;
+using System.IO.Ports;
 using System.Linq;
+using System.Threading;
 using System.Windows.Forms;
 using ConfigForms;
 using DataList;
@@ -10,7 +12,7 @@ namespace ModbusMasterToolCE.Tests
 {
 	public class ConnectionTests
 	{
-		private static void Connect(frmMain form, string connectInterface, string mode, int port, int timeout)
+		private static void Connect(frmMain form, string connectInterface, string mode, int port, int timeout, int stopBit = 1)
 		{
 			Ui.Answer<frmConnect>(c =>
 			{
@@ -19,6 +21,7 @@ namespace ModbusMasterToolCE.Tests
 				c.IP = "127.0.0.1";
 				c.MTCPPort = port;
 				c.Timeout = timeout;
+				c.StopBit = stopBit;
 			});
 			Ui.Click(form, "menuConnect_Click");
 		}
@@ -47,6 +50,7 @@ namespace ModbusMasterToolCE.Tests
 				frmMain form = Ui.Start();
 				Connect(form, "TCP/IP", "RTU", slave.Port, 300);
 				Assert.Equal(320, Ui.Get<int>(form, "scanInterval"));
+				Assert.True(Ui.Get<Thread>(form, "scanValueThread").IsBackground);
 				WaitForValue(form, 9, "109");
 				Assert.Equal("Connection is established. IP= 127.0.0.1", Ui.Get<StatusBar>(form, "statusBarConnect").Text);
 				AppConfig config = new AppConfig();
@@ -60,6 +64,10 @@ namespace ModbusMasterToolCE.Tests
 				Ui.Click(form, "menuDisconnect_Click");
 				Assert.Equal("Disconnect", Ui.Get<StatusBar>(form, "statusBarConnect").Text);
 				Assert.True(Ui.Get<MenuItem>(form, "menuConnect").Enabled);
+				form.Close();
+
+				form = Ui.Start(false);
+				Assert.Equal(slave.Port, Ui.Get<int>(form, "mtcpPort"));
 				form.Close();
 			}
 		}
@@ -122,8 +130,9 @@ namespace ModbusMasterToolCE.Tests
 			frmMain form = Ui.Start();
 			using(Slave slave = new Slave("rtu"))
 			{
-				Connect(form, "/tmp/ttyMB1", "RTU", 502, 200);
+				Connect(form, "/tmp/ttyMB1", "RTU", 502, 200, 2);
 				WaitForValue(form, 9, "109");
+				Assert.Equal(StopBits.Two, Ui.Get<SerialPort>(form, "comPort").StopBits);
 				Ui.Click(form, "menuDisconnect_Click");
 			}
 			using(Slave slave = new Slave("ascii"))

@@ -117,8 +117,8 @@ namespace ModbusMasterToolCE.Tests
 
 		public Slave()
 		{
-			// A free port below 32768: frmMain reads the saved port back with Convert.ToInt16.
-			for(Port = 15020; ; Port++)
+			// A free port above 32767, which a 16-bit read of the saved port would not take.
+			for(Port = 40020; ; Port++)
 			{
 				try
 				{
