@@ -561,12 +561,12 @@ namespace ModbusMasterToolCE
 				{
 					masterTCPClient = new TcpClient(IP, mtcpPort);
 					ipMaster = ModbusIpMaster.CreateIp(masterTCPClient);
-					master = (IModbusMaster)ipMaster;
+					master = ipMaster;
 					IsConnect = true;
 					for(int i =0;i<listShowList.Count;i++)
 					{
-						((ShowList)this.listShowList[i]).Master = master;
-						((ShowList)this.listShowList[i]).ReloadList();
+						this.listShowList[i].Master = master;
+						this.listShowList[i].ReloadList();
 					}
 					// This is set last on success so the scan loop never sees a finished attempt
 					// before master and IsConnect are in place.
@@ -626,12 +626,12 @@ namespace ModbusMasterToolCE
 					// The same timeout in milliseconds applies to both reads and writes.
 					serialMaster.Transport.ReadTimeout = timeout;
 					serialMaster.Transport.WriteTimeout = timeout;
-					master = (IModbusMaster)serialMaster;
+					master = serialMaster;
 					IsConnect = true;
 					for(int i =0;i<listShowList.Count;i++)
 					{
-						((ShowList)this.listShowList[i]).Master = master;
-						((ShowList)this.listShowList[i]).ReloadList();
+						this.listShowList[i].Master = master;
+						this.listShowList[i].ReloadList();
 					}
 					thread_Id_connect = SerialCon.ManagedThreadId;
                 }
@@ -811,7 +811,7 @@ namespace ModbusMasterToolCE
 								// Each tab's Update overwrites IsConnect, so after the loop it
 								// holds only the last tab's result. A false value starts
 								// reconnecting on the next pass.
-								IsConnect = ((ShowList)this.listShowList[i]).Update();
+								IsConnect = this.listShowList[i].Update();
 								Application.DoEvents();
 								System.Threading.Thread.Sleep(delay);
 							}
@@ -869,7 +869,7 @@ namespace ModbusMasterToolCE
 								this.statusBarConnect.Text = "Connection is established. Serial Port= " + this.connectInterface;
 								for (int i = 0; i < listShowList.Count; i++)
 								{
-									IsConnect = ((ShowList)this.listShowList[i]).Update();
+									IsConnect = this.listShowList[i].Update();
 									Application.DoEvents();
 									System.Threading.Thread.Sleep(delay);
 								}
@@ -1015,26 +1015,26 @@ namespace ModbusMasterToolCE
 
 			//Definition
 			frmDefinition frm = new frmDefinition();
-			frm.SlaveID = ((ShowList)listShowList[intTabIndex]).SlaveID;
-			frm.FC = ((ShowList)listShowList[intTabIndex]).FCCode;
-			frm.StartAddress = ((ShowList)listShowList[intTabIndex]).StartAddress;
-			frm.DisplayFormat = ((ShowList)listShowList[intTabIndex]).DisplayFormatType;
-			frm.DataLength = ((ShowList)listShowList[intTabIndex]).DataLength;
-			frm.IsBase1 = ((ShowList)listShowList[intTabIndex]).IsBase1;
+			frm.SlaveID = listShowList[intTabIndex].SlaveID;
+			frm.FC = listShowList[intTabIndex].FCCode;
+			frm.StartAddress = listShowList[intTabIndex].StartAddress;
+			frm.DisplayFormat = listShowList[intTabIndex].DisplayFormatType;
+			frm.DataLength = listShowList[intTabIndex].DataLength;
+			frm.IsBase1 = listShowList[intTabIndex].IsBase1;
 			// The dialog shows the address one higher when base-1 display is on.
 			if(frm.IsBase1)
 				frm.StartAddress +=1;
 			frm.ShowDialog();
 			if(frm.DialogResult == DialogResult.OK)
 			{
-				((ShowList)listShowList[intTabIndex]).SlaveID = frm.SlaveID;
-				((ShowList)listShowList[intTabIndex]).FCCode = frm.FC;
-				((ShowList)listShowList[intTabIndex]).StartAddress = frm.StartAddress;
-				((ShowList)listShowList[intTabIndex]).DisplayFormatType = frm.DisplayFormat;
-				((ShowList)listShowList[intTabIndex]).DataLength = frm.DataLength;
-				((ShowList)listShowList[intTabIndex]).IsClearAllDes = frm.IsClearAllDes;
-				((ShowList)listShowList[intTabIndex]).IsBase1 = frm.IsBase1;
-				((ShowList)listShowList[intTabIndex]).ReloadList();
+				listShowList[intTabIndex].SlaveID = frm.SlaveID;
+				listShowList[intTabIndex].FCCode = frm.FC;
+				listShowList[intTabIndex].StartAddress = frm.StartAddress;
+				listShowList[intTabIndex].DisplayFormatType = frm.DisplayFormat;
+				listShowList[intTabIndex].DataLength = frm.DataLength;
+				listShowList[intTabIndex].IsClearAllDes = frm.IsClearAllDes;
+				listShowList[intTabIndex].IsBase1 = frm.IsBase1;
+				listShowList[intTabIndex].ReloadList();
 			}
 		}
 
@@ -1188,21 +1188,21 @@ namespace ModbusMasterToolCE
 				//compare value count
 				int intTabIndex = tabContainer.SelectedIndex;
 				// listData[i] is the same ListView as listShowList[i].lvData.
-				ListView lvItem = ((ListView)listData[intTabIndex]);
+				ListView lvItem = listData[intTabIndex];
 			
 				if(lvItem.SelectedIndices.Count>0)
 				{
 					// This pads Description to the row count so the Insert/RemoveAt below stays in
 					// range.
-					if(((ShowList)listShowList[intTabIndex]).Description.Count < lvItem.Items.Count)
+					if(listShowList[intTabIndex].Description.Count < lvItem.Items.Count)
 					{
-						for(int a = ((ShowList)listShowList[intTabIndex]).Description.Count;a<lvItem.Items.Count;a++)
+						for(int a = listShowList[intTabIndex].Description.Count;a<lvItem.Items.Count;a++)
 						{
-							((ShowList)listShowList[intTabIndex]).Description.Add("");
+							listShowList[intTabIndex].Description.Add("");
 						}
 					}
 
-					int intRow = (int)lvItem.SelectedIndices[0];
+					int intRow = lvItem.SelectedIndices[0];
 					frmDescription frm = new frmDescription();
 					frm.Text = frm.Text + " to " + tabContainer.TabPages[intTabIndex].Text + " Ch"+ intRow;
 					frm.Description = lvItem.Items[intRow].SubItems[3].Text;
@@ -1215,8 +1215,8 @@ namespace ModbusMasterToolCE
 							// and keeps the list length. An empty description is ignored, so it
 							// leaves the old text in place.
 							lvItem.Items[intRow].SubItems[3].Text = frm.Description;
-							((ShowList)listShowList[intTabIndex]).Description.Insert(intRow, frm.Description);
-							((ShowList)listShowList[intTabIndex]).Description.RemoveAt(intRow+1);
+							listShowList[intTabIndex].Description.Insert(intRow, frm.Description);
+							listShowList[intTabIndex].Description.RemoveAt(intRow+1);
 						}
 					}
 				}
@@ -1245,13 +1245,13 @@ namespace ModbusMasterToolCE
 			if (tabContainer.SelectedIndex > -1)
 			{
 				int intTabIndex = tabContainer.SelectedIndex;
-				ListView lvItem = ((ListView)listData[intTabIndex]);
-				ShowList shwLst = ((ShowList)listShowList[intTabIndex]);
+				ListView lvItem = listData[intTabIndex];
+				ShowList shwLst = listShowList[intTabIndex];
 
 				int intRow;
 				if (lvItem.SelectedIndices.Count > 0)
 				{
-					intRow = (int)lvItem.SelectedIndices[0];
+					intRow = lvItem.SelectedIndices[0];
 					// Only function code 1 (coils) and 3 (holding registers) can be written. Any
 					// other code does nothing.
 					switch (shwLst.FCCode)
