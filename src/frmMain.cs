@@ -448,7 +448,6 @@ namespace ModbusMasterToolCE
 				// 0, 10 points, display format 1.
 				int i = 0;
 				ShowList newShowList = new ShowList();
-				string strCurrentWindowName = "Window"+i.ToString();
 			
 				//tab page control
 				System.Windows.Forms.TabPage tabPageTemp = new System.Windows.Forms.TabPage();			
@@ -913,8 +912,7 @@ namespace ModbusMasterToolCE
 			// An empty setting means the value is unset, so the field defaults above stay in
 			// effect.
 			appConfig.ProjectFilePath = App.app.Path + "config.xml";
-			string strSetting = "";
-			strSetting = appConfig.GetSetting("ConnectInterface");
+			string strSetting = appConfig.GetSetting("ConnectInterface");
 			if(strSetting != "")
 				this.connectInterface = strSetting; //comport 
 			
@@ -1121,7 +1119,6 @@ namespace ModbusMasterToolCE
 			int i = tabContainer.TabPages.Count;
 
 			ShowList newShowList = new ShowList();
-			string strCurrentWindowName = "Window"+i.ToString();
 			
 			//tab page control
 			System.Windows.Forms.TabPage tabPageTemp = new System.Windows.Forms.TabPage();			
@@ -1296,8 +1293,7 @@ namespace ModbusMasterToolCE
 										// Format 0 parses hex text, and 1 parses signed 16-bit, so
 										// -1 is sent as 0xFFFF. Format 2 parses unsigned 16-bit.
 										case 0:
-											ushort iOutput = 0;
-											iOutput = ushort.Parse(frmValue.RegisterValue, System.Globalization.NumberStyles.HexNumber);
+											ushort iOutput = ushort.Parse(frmValue.RegisterValue, System.Globalization.NumberStyles.HexNumber);
 											shwLst.Master.WriteSingleRegister(shwLst.SlaveID, (ushort)(shwLst.StartAddress + intRow), iOutput);
 											break;
 										case 1:
