@@ -53,7 +53,7 @@ namespace ModbusMasterToolCE
 		private System.Windows.Forms.MenuItem menuMBErrorCode;
 		private System.Windows.Forms.StatusBar statusBarConnect;
 		private frmConnect con;
-		private string fromTitle = "Modbus Master Tool V" + AppInfo.AssemblyVersion + " 2018/11/28  ";
+		private string formTitle = "Modbus Master Tool V" + AppInfo.AssemblyVersion + " 2018/11/28  ";
 		private FileWork.Project _project = new FileWork.Project();
 		private FileWork.AppConfig appConfig = new FileWork.AppConfig();
 
@@ -501,7 +501,7 @@ namespace ModbusMasterToolCE
 			}
 
 			
-			this.Text = fromTitle+currentFileWork;
+			this.Text = formTitle+currentFileWork;
 		}
 
 		private void menuOpenFile_Click(object sender, System.EventArgs e)
