@@ -393,17 +393,17 @@ namespace ModbusMasterToolCE
 					tabContainer.TabPages.Add(tabPageTemp);
 			
 					//list view
-					System.Windows.Forms.ListView lvLampsTemp = new System.Windows.Forms.ListView();
-					lvLampsTemp.Activation = System.Windows.Forms.ItemActivation.TwoClick;
-					lvLampsTemp.ItemActivate += new System.EventHandler(this.lvdata_ItemActivate);
-					lvLampsTemp.Columns.Add("Base 0 (Hex)", 100, System.Windows.Forms.HorizontalAlignment.Center);
-					lvLampsTemp.Columns.Add("Base 1", 80, System.Windows.Forms.HorizontalAlignment.Center);
-					lvLampsTemp.Columns.Add("Value", 100, System.Windows.Forms.HorizontalAlignment.Center);
-					lvLampsTemp.Columns.Add("Description", 200, System.Windows.Forms.HorizontalAlignment.Left);
-					lvLampsTemp.FullRowSelect = true;
-					lvLampsTemp.View = System.Windows.Forms.View.Details;
-					tabPageTemp.Controls.Add(lvLampsTemp);
-					lvLampsTemp.Dock = System.Windows.Forms.DockStyle.Fill;
+					System.Windows.Forms.ListView lvDataTemp = new System.Windows.Forms.ListView();
+					lvDataTemp.Activation = System.Windows.Forms.ItemActivation.TwoClick;
+					lvDataTemp.ItemActivate += new System.EventHandler(this.lvdata_ItemActivate);
+					lvDataTemp.Columns.Add("Base 0 (Hex)", 100, System.Windows.Forms.HorizontalAlignment.Center);
+					lvDataTemp.Columns.Add("Base 1", 80, System.Windows.Forms.HorizontalAlignment.Center);
+					lvDataTemp.Columns.Add("Value", 100, System.Windows.Forms.HorizontalAlignment.Center);
+					lvDataTemp.Columns.Add("Description", 200, System.Windows.Forms.HorizontalAlignment.Left);
+					lvDataTemp.FullRowSelect = true;
+					lvDataTemp.View = System.Windows.Forms.View.Details;
+					tabPageTemp.Controls.Add(lvDataTemp);
+					lvDataTemp.Dock = System.Windows.Forms.DockStyle.Fill;
 
 					//Text Edit control
 					System.Windows.Forms.TextBox txtErrorMsgTemp = new System.Windows.Forms.TextBox();
@@ -418,11 +418,11 @@ namespace ModbusMasterToolCE
 					//set for newShowList
 					newShowList.txtSetting = txtSettingTemp;
 					newShowList.txtErrorMsg = txtErrorMsgTemp;
-					newShowList.lvData = lvLampsTemp;
+					newShowList.lvData = lvDataTemp;
 
 					
 					listShowList.Add(newShowList);
-					listData.Add(lvLampsTemp);
+					listData.Add(lvDataTemp);
 
 					// Settings are stored per tab under the key "Window" plus the index, in the
 					// same order that menuSaveFile writes them.
@@ -455,17 +455,17 @@ namespace ModbusMasterToolCE
 				tabContainer.TabPages.Add(tabPageTemp);
 			
 				//list view
-				System.Windows.Forms.ListView lvLampsTemp = new System.Windows.Forms.ListView();
-				lvLampsTemp.Activation = System.Windows.Forms.ItemActivation.TwoClick;
-				lvLampsTemp.ItemActivate += new System.EventHandler(this.lvdata_ItemActivate);
-				lvLampsTemp.Columns.Add("Base 0 (Hex)", 100, System.Windows.Forms.HorizontalAlignment.Center);
-				lvLampsTemp.Columns.Add("Base 1", 80, System.Windows.Forms.HorizontalAlignment.Center);
-				lvLampsTemp.Columns.Add("Value", 100, System.Windows.Forms.HorizontalAlignment.Center);
-				lvLampsTemp.Columns.Add("Description", 200, System.Windows.Forms.HorizontalAlignment.Left);
-				lvLampsTemp.FullRowSelect = true;
-				lvLampsTemp.View = System.Windows.Forms.View.Details;
-				tabPageTemp.Controls.Add(lvLampsTemp);
-				lvLampsTemp.Dock = System.Windows.Forms.DockStyle.Fill;
+				System.Windows.Forms.ListView lvDataTemp = new System.Windows.Forms.ListView();
+				lvDataTemp.Activation = System.Windows.Forms.ItemActivation.TwoClick;
+				lvDataTemp.ItemActivate += new System.EventHandler(this.lvdata_ItemActivate);
+				lvDataTemp.Columns.Add("Base 0 (Hex)", 100, System.Windows.Forms.HorizontalAlignment.Center);
+				lvDataTemp.Columns.Add("Base 1", 80, System.Windows.Forms.HorizontalAlignment.Center);
+				lvDataTemp.Columns.Add("Value", 100, System.Windows.Forms.HorizontalAlignment.Center);
+				lvDataTemp.Columns.Add("Description", 200, System.Windows.Forms.HorizontalAlignment.Left);
+				lvDataTemp.FullRowSelect = true;
+				lvDataTemp.View = System.Windows.Forms.View.Details;
+				tabPageTemp.Controls.Add(lvDataTemp);
+				lvDataTemp.Dock = System.Windows.Forms.DockStyle.Fill;
 
 				//Text Edit control
 				System.Windows.Forms.TextBox txtErrorMsgTemp = new System.Windows.Forms.TextBox();
@@ -480,10 +480,10 @@ namespace ModbusMasterToolCE
 				//set for newShowList
 				newShowList.txtSetting = txtSettingTemp;
 				newShowList.txtErrorMsg = txtErrorMsgTemp;
-				newShowList.lvData = lvLampsTemp;
+				newShowList.lvData = lvDataTemp;
 					
 				listShowList.Add(newShowList);
-				listData.Add(lvLampsTemp);
+				listData.Add(lvDataTemp);
 
 				newShowList.SlaveID = 1;
 				newShowList.FCCode = 4;
@@ -1126,17 +1126,17 @@ namespace ModbusMasterToolCE
 			tabContainer.TabPages.Add(tabPageTemp);
 			
 			//list view
-			System.Windows.Forms.ListView lvLampsTemp = new System.Windows.Forms.ListView();
-			lvLampsTemp.Activation = System.Windows.Forms.ItemActivation.TwoClick;
-			lvLampsTemp.ItemActivate += new System.EventHandler(this.lvdata_ItemActivate);
-			lvLampsTemp.Columns.Add("Base 0 (Hex)", 100, System.Windows.Forms.HorizontalAlignment.Center);
-			lvLampsTemp.Columns.Add("Base 1", 80, System.Windows.Forms.HorizontalAlignment.Center);
-			lvLampsTemp.Columns.Add("Value", 100, System.Windows.Forms.HorizontalAlignment.Center);
-			lvLampsTemp.Columns.Add("Description", 200, System.Windows.Forms.HorizontalAlignment.Left);
-			lvLampsTemp.FullRowSelect = true;
-			lvLampsTemp.View = System.Windows.Forms.View.Details;
-			tabPageTemp.Controls.Add(lvLampsTemp);
-			lvLampsTemp.Dock = System.Windows.Forms.DockStyle.Fill;
+			System.Windows.Forms.ListView lvDataTemp = new System.Windows.Forms.ListView();
+			lvDataTemp.Activation = System.Windows.Forms.ItemActivation.TwoClick;
+			lvDataTemp.ItemActivate += new System.EventHandler(this.lvdata_ItemActivate);
+			lvDataTemp.Columns.Add("Base 0 (Hex)", 100, System.Windows.Forms.HorizontalAlignment.Center);
+			lvDataTemp.Columns.Add("Base 1", 80, System.Windows.Forms.HorizontalAlignment.Center);
+			lvDataTemp.Columns.Add("Value", 100, System.Windows.Forms.HorizontalAlignment.Center);
+			lvDataTemp.Columns.Add("Description", 200, System.Windows.Forms.HorizontalAlignment.Left);
+			lvDataTemp.FullRowSelect = true;
+			lvDataTemp.View = System.Windows.Forms.View.Details;
+			tabPageTemp.Controls.Add(lvDataTemp);
+			lvDataTemp.Dock = System.Windows.Forms.DockStyle.Fill;
 
 			//Text Edit control
 			System.Windows.Forms.TextBox txtErrorMsgTemp = new System.Windows.Forms.TextBox();
@@ -1151,10 +1151,10 @@ namespace ModbusMasterToolCE
 			//set for newShowList
 			newShowList.txtSetting = txtSettingTemp;
 			newShowList.txtErrorMsg = txtErrorMsgTemp;
-			newShowList.lvData = lvLampsTemp;
+			newShowList.lvData = lvDataTemp;
 					
 			listShowList.Add(newShowList);
-			listData.Add(lvLampsTemp);
+			listData.Add(lvDataTemp);
 
 			newShowList.SlaveID = 1;
 			newShowList.FCCode = 4;
