@@ -49,7 +49,7 @@ namespace ConfigForms
 			chkClearAllDes = new CheckBox();
 			btnOK = new Button();
 			btnCancel = new Button();
-			numSlaveID.Maximum = 255;
+			numSlaveID.Maximum = byte.MaxValue;
 			cmbFC.Items.AddRange(new object[] { "01 Coil Status", "02 Input Status", "03 Holding Register", "04 Input Register" });
 			numStart.Maximum = 65536;
 			numLength.Minimum = 1;

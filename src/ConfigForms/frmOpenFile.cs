@@ -71,7 +71,7 @@ namespace ConfigForms
 			btnBrowse.Text = "Browse...";
 			btnBrowse.Click += new EventHandler(btnBrowse_Click);
 			numSlaveID.SetBounds(70, 38, 80, 21);
-			numSlaveID.Maximum = 255;
+			numSlaveID.Maximum = byte.MaxValue;
 			btnOK.Location = new Point(250, 70);
 			btnOK.Text = "OK";
 			btnOK.DialogResult = DialogResult.OK;
